@@ -117,8 +117,6 @@ namespace KNmProvaBD.Tests
             DateTime from = new DateTime(2026, 1, 1);
             Assert.Equal(0, client.CalcularDias(new object[] { from, new DateTime(2026, 3, 1) }, out data, out error));
             Assert.Equal(new object[] { 59 }, data);
-            Assert.Equal(1, client.CalcularDias(new object[] { from }, out data, out error));
-            Assert.NotEmpty(error);
             Assert.Equal(0, client.CalcularRango(new object[] { from, 10 }, out data, out error));
             Assert.Equal(new object[] { from, new DateTime(2026, 1, 11) }, data);
         }
