@@ -98,16 +98,8 @@ namespace KNmProvaBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object rdr = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (rdr == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return rdr;
-                }
+                // Not sent again: the server may already have applied the delta.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -536,12 +528,8 @@ namespace KNmProvaBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] tmpIN = (object[])pDataIN;
-                object[] tmpOUT;
-                int res = com.EjecutarSQL(tmpIN, out tmpOUT, out pStError);
-                pDataOUT = tmpOUT;
-                return res;
+                // Not sent again: the server may already have run the statement.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -138,6 +139,32 @@ namespace KNmProvaBD.Tests
             Assert.Equal("id\tnombre", client.AS_GetParams("prov", ref owner));
             Assert.Equal("a\t1", client.AS_DataRequest("prov", new object[] { "a", 1 }));
             Assert.Equal("fila", client.AS_RowRequest("prov", "fila", 0, ref owner));
+        }
+
+        [Fact]
+        public void EjecutarSQLAndApplyUpdatesAreNotSentAgainAfterATimeout()
+        {
+            Login();
+            // Each insert into lenta takes about a second, longer than the channel's timeout below.
+            client.EjecutarSQL(new object[] { "create table grande (x integer)" }, out data, out error);
+            client.EjecutarSQL(new object[] { "insert into grande with recursive c(x) as (select 1 union all select x + 1 from c where x < 4000) select x from c" }, out data, out error);
+            client.EjecutarSQL(new object[] { "create table lenta (id integer)" }, out data, out error);
+            client.EjecutarSQL(new object[] { "create trigger lenta_t after insert on lenta begin select count(*) from grande a, grande b where a.x <> b.x; end" }, out data, out error);
+            Action[] sends =
+            {
+                () => client.EjecutarSQL(new object[] { "insert into lenta values (1)" }, out data, out error),
+                () => client.AS_ApplyUpdates("lenta", "2", -1, out int errors, ref owner),
+            };
+            foreach (Action send in sends)
+            {
+                object channel = typeof(KNmProva).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+                ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(250);
+                Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(send).Message);
+                client.Set_Appserver("localhost", port.ToString());
+                Login();
+            }
+            client.EjecutarSQL(new object[] { "select id from lenta" }, out data, out error);
+            Assert.Equal(new object[] { 1L, 2L }, data);
         }
 
         [Fact]
