@@ -599,8 +599,12 @@ namespace KNmProvaBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // This replaces the channel without closing the previous one. The values are saved
-            // first so InicializaServer can rebuild the same connection later.
+            // The previous channel is aborted before it is replaced. The values are saved first
+            // so InicializaServer can rebuild the same connection later.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmProvaWCF>(valueA, valueB).Channel;
         }
 
