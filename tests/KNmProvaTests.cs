@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace KNmProvaBD.Tests
@@ -145,25 +146,31 @@ namespace KNmProvaBD.Tests
         public void EjecutarSQLAndApplyUpdatesAreNotSentAgainAfterATimeout()
         {
             Login();
-            // Each insert into lenta takes about a second, longer than the channel's timeout below.
-            client.EjecutarSQL(new object[] { "create table grande (x integer)" }, out data, out error);
-            client.EjecutarSQL(new object[] { "insert into grande with recursive c(x) as (select 1 union all select x + 1 from c where x < 4000) select x from c" }, out data, out error);
             client.EjecutarSQL(new object[] { "create table lenta (id integer)" }, out data, out error);
-            client.EjecutarSQL(new object[] { "create trigger lenta_t after insert on lenta begin select count(*) from grande a, grande b where a.x <> b.x; end" }, out data, out error);
-            Action[] sends =
+            // While the test holds the stand-in's database lock, each send waits on the server for
+            // longer than its channel's timeout, and runs once the lock is released. Each send has its
+            // own KNmProva, left open: under Mono, a session dropped with a reply still unread can stop
+            // the stand-in's listener from accepting connections.
+            object db = typeof(KNmProvaWCF.KNmProvaWCFService).GetField("Db", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Action<KNmProva>[] sends =
             {
-                () => client.EjecutarSQL(new object[] { "insert into lenta values (1)" }, out data, out error),
-                () => client.AS_ApplyUpdates("lenta", "2", -1, out int errors, ref owner),
+                timedOut => timedOut.EjecutarSQL(new object[] { "insert into lenta values (1)" }, out data, out error),
+                timedOut => timedOut.AS_ApplyUpdates("lenta", "2", -1, out int errors, ref owner),
             };
-            foreach (Action send in sends)
+            foreach (Action<KNmProva> send in sends)
             {
-                object channel = typeof(KNmProva).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+                KNmProva timedOut = new KNmProva();
+                timedOut.Set_Appserver("localhost", port.ToString());
+                Assert.Equal(0, timedOut.ProgramLogin(new object[] { "ana", "secreto" }, out data, out error));
+                object channel = typeof(KNmProva).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timedOut);
                 ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(250);
-                Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(send).Message);
-                client.Set_Appserver("localhost", port.ToString());
-                Login();
+                lock (db)
+                {
+                    Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => send(timedOut)).Message);
+                }
             }
-            client.EjecutarSQL(new object[] { "select id from lenta" }, out data, out error);
+            // The server runs the waiting sends once the lock is released, later than the test goes on.
+            Assert.True(SpinWait.SpinUntil(() => client.EjecutarSQL(new object[] { "select id from lenta order by id" }, out data, out error) == 0 && ((object[])data).Length == 2, TimeSpan.FromSeconds(10)));
             Assert.Equal(new object[] { 1L, 2L }, data);
         }
 
