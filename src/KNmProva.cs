@@ -120,24 +120,24 @@ namespace KNmProvaBD
                 Params = "";
             }
 
-            object[] tmpParamas;
+            object[] tmpParams;
 
             // Anything that is not already an array is wrapped in a one-element array, because the
             // service contract takes object[] for Params.
             if (Params is object[] && !(Params is DBNull))
             {
-                tmpParamas = (object[])Params;
+                tmpParams = (object[])Params;
             }
             else
             {
-                tmpParamas = new object[1] { Params };
+                tmpParams = new object[1] { Params };
             }
 
             try
             {
-                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParamas, ref OwnerData);
+                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 // The client's Params is always reset to an empty string. Any values the service
-                // returns through tmpParamas are not passed back to the client.
+                // returns through tmpParams are not passed back to the client.
                 Params = "";
                 return rdr;
             }
@@ -148,14 +148,14 @@ namespace KNmProvaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParamas, ref OwnerData);
+                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return rdr;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParamas, ref OwnerData);
+                object rdr = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return rdr;
             }
@@ -167,21 +167,21 @@ namespace KNmProvaBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] nuevo;
+            object[] tmpData;
             // A Null variant becomes a one-element array holding "". Any other value must already
             // be an object array, or the cast throws InvalidCastException, which the try below
             // does not cover.
             if (!(Data is DBNull))
             {
-                nuevo = (Object[])Data;
+                tmpData = (Object[])Data;
             }
             else
             {
-                nuevo = new object[1] { "" };
+                tmpData = new object[1] { "" };
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, nuevo);
+                return com.AS_DataRequest(ProviderName, tmpData);
             }
             catch (FaultException ex)
             {
@@ -190,7 +190,7 @@ namespace KNmProvaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, nuevo);
+                return com.AS_DataRequest(ProviderName, tmpData);
             }
             catch (TimeoutException ex)
             {
