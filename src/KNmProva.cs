@@ -124,7 +124,7 @@ namespace KNmProvaBD
 
             // Anything that is not already an array is wrapped in a one-element array, because the
             // service contract takes object[] for Params.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 tmpParams = (object[])Params;
             }
@@ -455,8 +455,7 @@ namespace KNmProvaBD
             try
             {
                 object[] tmpIN = (object[])pDataIN;
-                int res = com.GenerarRMT(tmpIN);
-                return res;
+                return com.GenerarRMT(tmpIN);
             }
             catch (FaultException ex)
             {
